@@ -186,7 +186,7 @@ public class PanelCarSkin : MonoBehaviour {
 	/// </summary>
 	public void CheckCoin() {
 		if (PlayerPrefs.GetInt("player_coin") >= randomUnlockCost) {
-			UnLockAnim(true);
+			UnLockAnim(skinkockCount > 0);
 
 			if (PlayerPrefs.GetInt("player_coin") >= unlockCost) {
 				unlock.blocksRaycasts = true;

@@ -1,0 +1,6 @@
+/// <summary>
+/// PlayerPrefs keys, used by name.
+/// </summary>
+public enum StringKeys {
+	LastPlayDate,
+}
