@@ -211,9 +211,12 @@ public class Scene {
 		return car;
 	}
 
+	/// <summary>
+	/// Slots toward the sides, where a coin can be taken without meeting the car in the middle.
+	/// </summary>
 	static GameObject[] Coins(GameObject parent, float z) {
-		return Enumerable.Range(0, 5).Select(i => {
-			var coin = Obj("Coin", parent, i * 1.5f - 3, 0, z);
+		return new[] { -3f, -2f, 2f, 3f }.Select(x => {
+			var coin = Obj("Coin", parent, x, 0, z);
 			coin.SetActive(false);
 			return coin;
 		}).ToArray();
