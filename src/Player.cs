@@ -53,7 +53,8 @@ public class Player : Car {
 		}
 		float reach = Math.Abs(game.rightCenter.position.x - game.leftCenter.position.x) / 4;
 		float x = carCenter.transform.position.x;
-		foreach (var coin in IsUp(transform) ? game.coinsUp : game.coinsDown) {
+		bool isUp = IsUp(transform);
+		foreach (var coin in isUp ? game.coinsUp : game.coinsDown) {
 			if (coin.activeSelf && Math.Abs(coin.transform.position.x - x) < reach) {
 				coin.SetActive(false);
 				PoolManager.Despawn(PoolManager.Spawn(game.fxCoin, coin.transform.position, Quaternion.identity), 1);
@@ -63,7 +64,7 @@ public class Player : Car {
 				game.CoinRandomOn();
 			}
 		}
-		if (IsUp(transform) == IsUp(game.car.transform) && Math.Abs(game.car.carCenter.transform.position.x - x) < reach) {
+		if (isUp == IsUp(game.car.transform) && Math.Abs(game.car.carCenter.transform.position.x - x) < reach) {
 			UIhit.SetActive(true);
 			game.GamePause();
 			game.panelContinueUI.SetActive(true);

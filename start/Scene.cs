@@ -98,8 +98,9 @@ public class Scene {
 		}
 		s.Watch("skins", () => panelCar.activeInHierarchy ? string.Join(", ", skin.skinItems.Select(item => item.GetComponent<Image>().sprite.name)) : null);
 		s.clicks["skin"] = (n => skin.skinItems[int.Parse(n)].gameObject, n => {
-			skin.skinItems[int.Parse(n)].ActiveFrame();
-			skin.skinItems[int.Parse(n)].SelectSkin();
+			var item = skin.skinItems[int.Parse(n)];
+			item.ActiveFrame();
+			item.SelectSkin();
 		});
 		skin.randomFrame = Obj("RandomFrame", panelCar);
 		skin._randomFrame = skin.randomFrame.AddComponent<PanleCarSkinRandomframe>();
