@@ -35,9 +35,6 @@ public class CoinGet : MonoBehaviour {
 	private void Awake() {
 		panelDim = GetComponent<Image>();
 		panelDim.DOFade(0,0);
-	}
-
-	private void Start() {
 		coinTransform = transform.GetChild(0).transform;
 		fxTransform = transform.GetChild(1).transform;
 	}
@@ -65,13 +62,12 @@ public class CoinGet : MonoBehaviour {
 	/// order; the reward is credited only after GetText finishes.
 	/// </summary>
 	IEnumerator SpwanCoin() {
+		coins.Clear();
 		for (int i = 0; i < coinCount; i++) {
 			Spwan();
 			yield return new WaitForSeconds(0.02f);
 		}
 		yield return new WaitForSeconds(0.5f);
-		// Indexes from zero each run, so coins added by an earlier run are revisited before this
-		// run's.
 		for (int i = 0; i < coinCount; i++) {
 			var fx = PoolManager.Spawn(coinFx, coins[i].transform.position, Quaternion.identity);
 			fx.transform.SetParent(fxTransform);

@@ -50,8 +50,8 @@ public class CtrGame : MonoBehaviour {
 		
 		Application.targetFrameRate = 60;
 		audio = GetComponent<AudioSource>();
-		upZ = player.transform.localPosition.z;
-		downZ = car.transform.localPosition.z;
+		upZ = player.transform.position.z;
+		downZ = car.transform.position.z;
 		isGameOver = false;
 	}
 

@@ -47,8 +47,7 @@ public class DailyEventTimer : MonoBehaviour {
 			minute = result % (60 * 60) / 60;
 			second = result % (60 * 60) % 60;
 			if (difference.TotalSeconds < count) {
-				// Seconds are not zero-padded, so 47:5 appears instead of 47:05.
-				timeText.text = string.Format("{0}:{1}", minute, second);
+				timeText.text = string.Format("{0}:{1:00}", minute, second);
 			}
 			else {
 				GetFreeGoldButtonActive(true);

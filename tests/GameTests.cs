@@ -176,6 +176,7 @@ public class GameTests {
 		Assert.True(scene.Click("gold"));
 		Engine.Advance(1);
 		Assert.Equal(20, Object.FindObjectsOfType<CoinAnim>().Length);
+		Assert.All(Object.FindObjectsOfType<CoinAnim>(), coin => Assert.Same(CtrUI.instance._CoinGet.transform.GetChild(0), coin.transform.parent));
 		Assert.Equal(100, PlayerPrefs.GetInt(World.player_coin));
 		Engine.Advance(3);
 		Assert.Equal("+100", CtrUI.instance._CoinGet.textCoin.text);
