@@ -16,7 +16,7 @@ public class SoundManager : Singleton<SoundManager>
     }
     public void PlayEffect(string effect)
     {
-        PlaySound(effect, 0.8f);
+        PlaySound(effect, World.deafult_volume);
     }
     public void PlayEffect(string effect, float volume)
     {
@@ -24,7 +24,7 @@ public class SoundManager : Singleton<SoundManager>
     }
     public void PlayBGM(string music)
     {
-        PlayBGM(music, 0.8f);
+        PlayBGM(music, World.deafult_volume);
     }
     public void PlayBGM(string music, float volume)
     {
