@@ -38,11 +38,10 @@ public class TimeManager : Singleton<TimeManager>
 
     void SetTime(DateTime dateTime)
     {
-        DateTime time = dateTime;
         // A DateTime parsed or built without a kind is taken as local time by ToUniversalTime.
-        EpochTime = (int)ToUnixTime(time);
+        EpochTime = (int)ToUnixTime(dateTime);
         SpentTime = 0;
-        _onlineDate = time.ToString("yyyy-MM-dd");
+        _onlineDate = dateTime.ToString("yyyy-MM-dd");
         IsNewTimeArrived = true;
     }
 
